@@ -1,0 +1,11 @@
+namespace Weather
+{
+    [System.Serializable]
+    public enum WeatherState : byte
+    {
+        Neutral,
+        Snowing,
+        Warm
+    }
+
+}
