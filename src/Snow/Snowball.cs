@@ -3,6 +3,12 @@ using UnityEngine;
 
 namespace Snow
 {
+    public interface ISnowballHittable
+    {
+        public bool SnowballHit(Snowball snowball);
+    }
+
+
     [RequireComponent( typeof( Rigidbody2D ), typeof( CircleCollider2D ) )]
     public class Snowball : MonoBehaviour
     {
