@@ -141,7 +141,7 @@ namespace Example
                 button.OnPointerEnter(data);
             }
             else
-                return action == "lift" || pressed ? $"cannot {action} now" : $"no dpad button '{buttonName}' on the screen";
+                return action == "lift" || button ? $"cannot {action} now" : $"no dpad button '{buttonName}' on the screen";
             return "";
         }
 

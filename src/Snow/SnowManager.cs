@@ -88,7 +88,9 @@ namespace Snow
             reader.ReadPixels( new Rect( tileCoords.x, tileCoords.y, 1, 1 ), 0, 0 );
             RenderTexture.active = prevActive;
 
-            return reader.GetPixel( 0, 0 ).r;
+            float snowAmount = reader.GetPixel( 0, 0 ).r;
+            Destroy( reader );
+            return snowAmount;
         }
 
         public void SetTileSnowAmount ( Vector2Int tileCoords, float snowAmount )

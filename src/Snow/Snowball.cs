@@ -64,12 +64,15 @@ namespace Snow
         private void OnTriggerEnter2D ( Collider2D other )
         {
             var snowballHittable = other.GetComponentInParent<ISnowballHittable>();
-            if ( snowballHittable != null && snowballHittable.SnowballHit( this ) )
+            if ( coll.enabled && snowballHittable != null && snowballHittable.SnowballHit( this ) )
                 TransferSnowToTile();
         }
 
         private void TransferSnowToTile ()
         {
+            if ( !coll.enabled )
+                return; // snow already transferred, destroy pending
+            coll.enabled = false;
             SnowManager.Inst.ChangeTileSnowAmount( GridHelper.Inst.PosToTileCoords( rb.position ), parameters.snowAmount );
             Destroy( gameObject );
         }

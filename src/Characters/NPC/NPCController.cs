@@ -177,6 +177,8 @@ namespace Characters.NPC
 
             await Task.Delay((int)(this.collectSnowTime * 1000f));
             
+            if (this.isCollecting == false)
+                return; // Freezing cancelled the collection
             this.currSnowballs++;
             this.isCollecting = false;
         }

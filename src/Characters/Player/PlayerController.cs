@@ -162,6 +162,8 @@ namespace Characters.Player
 
             await System.Threading.Tasks.Task.Delay((int)(this.collectSnowTime * 1000f));
 
+            if (this.isCollecting == false)
+                return; // Freezing cancelled the collection
             this.currSnowballs++;
             this.isCollecting = false;
         }
