@@ -56,7 +56,7 @@ namespace Weather
 
         private void UpdateWeather()
         {
-            weatherState = (WeatherState)(byte)Random.Range(0, System.Enum.GetValues(typeof(WeatherState)).Length);
+            weatherState = (WeatherState)Random.Range(0, System.Enum.GetValues(typeof(WeatherState)).Length);
         }
     }
 }
