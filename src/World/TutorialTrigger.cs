@@ -7,7 +7,7 @@ namespace World
     public class TutorialTrigger : MonoBehaviour
     {
         [SerializeField, Min(0.0f)]
-        private float duration = 6;
+        private float duration = TutorialPanelUI.DEFAULT_SHOW_DURATION;
         
         [SerializeField, Multiline(2)]
         private string tutorialHintPC;
